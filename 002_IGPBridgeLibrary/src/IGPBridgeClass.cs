@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using Windows.ApplicationModel;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml.Controls;
@@ -239,7 +238,7 @@ namespace IGPBridgeLibrary
             {
                 return;
             }
-            NotifyError("IGPBridgeClass::CheckForReceivedClass", "Currency isn't implemented in IGP Windows 8", "Ask the IGP team for implementation if needed");
+            NotifyError("IGPBridgeClass::CheckForReceivedCash", "Currency isn't implemented in IGP Windows 8", "Ask the IGP team for implementation if needed");
         }
 
         public static void OpenFreeCash()
@@ -373,7 +372,7 @@ namespace IGPBridgeLibrary
         {
             if (!s_bLibraryInited)
             {
-                NotifyError(from, "IGP Bridge Class is not initialized at the time the call is made", "Make sure you call IGPBridgeLibrary::IGPBridgeClass::InitBridgeLibrary(Panel) before attempting any IGP operations");
+                NotifyError(from, "IGP Bridge Class is not initialized at the time the call is made", "Make sure you call IGPBridgeLibrary::IGPBridgeClass::InitIGPBridgeClass(Panel) before attempting any IGP operations");
                 return false;
             }
 
