@@ -14,7 +14,7 @@ namespace FacebookRuntimeComponent
     [Activatable(16777216u)]
     [Version(16777216u)]
     [Static(typeof(IFacebookHelperStatic), 16777216u)]
-    internal sealed class FacebookHelper2 : IFacebookHelperClass
+    public sealed class FacebookHelper2 : IFacebookHelperClass
     {
         /// <summary>
         /// All state is static, so every caller shares one session, one pending dialog and one set
