@@ -17,16 +17,14 @@ namespace Tests
         private static readonly List<int> FreeCash = new List<int>();
         private static readonly List<string> ErrorsBeforeInit;
         private static readonly int StateBeforeInit;
+        private static readonly Exception BannerFaultWithoutHandler;
+        private static readonly Exception FreeCashFaultWithoutHandler;
 
         // The bridge's state lives for the process, so what a guarded call does before init is
         // seen once, here, before the bridge is initialised for every test.
         static IGPBridgeTests()
         {
             IGPBridgeClass.SetErrorMessageHandler((from, message, suggestion) => Errors.Add(from + "|" + message + "|" + suggestion));
-            IGPBridgeClass.SetBannerStateChangeHandler((state, type) => Banners.Add(state + " " + type));
-            IGPBridgeClass.SetIGPMessageHandler((type, arg, from) => Messages.Add(type + " " + arg + " " + from));
-            IGPBridgeClass.SetCurrencyWasUpdatedHandler((amount, type, source) => Messages.Add(amount + " " + type + " " + source));
-            IGPBridgeClass.SetShowFreeCashButtonHandler(show => FreeCash.Add(show));
 
             StateBeforeInit = IGPBridgeClass.GetAdBannerState();
             IGPBridgeClass.AddIGPComponent("adbanner");
@@ -34,6 +32,19 @@ namespace Tests
 
             IGPBridgeClass.InitIGPBridgeClass(new Panel());
             IGPBridgeClass.SetIGPProjectSpecifics("GAME", "1.0", "op", "ggi");
+
+            // A game that registers no banner or free-cash handler.
+            BannerFaultWithoutHandler = Record.Exception(() =>
+            {
+                IGPBridgeClass.AddIGPComponent("adbanner");
+                IGPBridgeClass.RemoveIGPComponent("adbanner");
+            });
+            FreeCashFaultWithoutHandler = Record.Exception(() => IGPBridgeClass.GetFreeCashAvailability());
+
+            IGPBridgeClass.SetBannerStateChangeHandler((state, type) => Banners.Add(state + " " + type));
+            IGPBridgeClass.SetIGPMessageHandler((type, arg, from) => Messages.Add(type + " " + arg + " " + from));
+            IGPBridgeClass.SetCurrencyWasUpdatedHandler((amount, type, source) => Messages.Add(amount + " " + type + " " + source));
+            IGPBridgeClass.SetShowFreeCashButtonHandler(show => FreeCash.Add(show));
         }
 
         public IGPBridgeTests()
@@ -99,6 +110,13 @@ namespace Tests
             Assert.Equal(new[] { "IGPBridgeClass::CheckForReceivedCash", "IGPBridgeClass::OpenFreeCash", "IGPBridgeClass::GetFreeCashAvailability", "IGPBridgeLibrary::IGPBackgroundVisible" },
                 Errors.Select(e => e.Split('|')[0]));
             Assert.Equal(new[] { 0 }, FreeCash);
+        }
+
+        [Fact]
+        public void CallsWithoutTheirHandlerAreDropped()
+        {
+            Assert.Null(BannerFaultWithoutHandler);
+            Assert.Null(FreeCashFaultWithoutHandler);
         }
 
         [Fact]

@@ -302,36 +302,37 @@ namespace IGPBridgeLibrary
         }
 
         /// <summary>
-        /// These forwarders invoke the stored handler directly. The container calls
-        /// NotifyBannerChange once it is registered in SetIGPProjectSpecifics.
+        /// These forwarders invoke the stored handler, and drop the call when none is registered.
+        /// The container calls NotifyBannerChange once it is registered in SetIGPProjectSpecifics.
         /// </summary>
         public static void NotifyBannerChange([In] int newState, [In] string bannerType)
         {
-            BannerStateChangedHandler(newState, bannerType);
+            BannerStateChangedHandler?.Invoke(newState, bannerType);
         }
 
         public static void NotifyIGPMessage([In] string type, [In] string arg, [In] string from)
         {
-            IGPMessageHandler(type, arg, from);
+            IGPMessageHandler?.Invoke(type, arg, from);
         }
 
         public static void CurrencyWasUpdated([In] int amount, [In] string type, [In] string source)
         {
-            CurrencyWasUpdatedHandler(amount, type, source);
+            CurrencyWasUpdatedHandler?.Invoke(amount, type, source);
         }
 
         public static void ShowFreeCashButton([In] int bShow)
         {
-            ShowFreeCashButtonHandler(bShow);
+            ShowFreeCashButtonHandler?.Invoke(bShow);
         }
 
         /// <summary>
-        /// Invokes ErrorMessageHandler directly. Register a handler with SetErrorMessageHandler
-        /// before any guarded call, because CheckInitDone reports through this method.
+        /// Invokes ErrorMessageHandler, and drops the error when none is registered. Register a
+        /// handler with SetErrorMessageHandler before any guarded call, because CheckInitDone
+        /// reports through this method.
         /// </summary>
         public static void NotifyError([In] string from, [In] string message, [In] string suggestion)
         {
-            ErrorMessageHandler(from, message, suggestion);
+            ErrorMessageHandler?.Invoke(from, message, suggestion);
         }
 
         /// <summary>
