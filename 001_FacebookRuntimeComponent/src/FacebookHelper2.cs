@@ -568,7 +568,8 @@ namespace FacebookRuntimeComponent
                 // WaitOne has no timeout, so a request that never completes blocks forever.
                 wait.WaitOne();
 
-                var response = (Stream)request.EndGetResponse(result).GetResponseStream();
+                using var webResponse = request.EndGetResponse(result);
+                using var response = webResponse.GetResponseStream();
                 var memoryStream = new MemoryStream();
                 int read = 0;
                 do
@@ -624,9 +625,8 @@ namespace FacebookRuntimeComponent
 
         public static void ExtendPermissions([In] string newPermissions) 
         {
-            // Appending to an empty string gives a leading ", ", and calling it twice with the
-            // same permission repeats it.
-            _extendedPermissions = _extendedPermissions + ", " + newPermissions;
+            // Calling it twice with the same permission repeats it.
+            _extendedPermissions = string.IsNullOrEmpty(_extendedPermissions) ? newPermissions : _extendedPermissions + ", " + newPermissions;
             
             dialogRequestType = DialogType.ExtendPermissions;
             _GoToPageFunction(GetFacebookLoginUri());
@@ -677,14 +677,14 @@ namespace FacebookRuntimeComponent
 
 
                     parameters["caption"] = gameName;
-                    // Throws if actionLabel is null. The action is built by hand as JSON, so
-                    // quotes in the label or link are not escaped.
+                    // Throws if actionLabel is null. The action is built by hand as JSON, with
+                    // backslashes and quotes in the label and link escaped.
                     if (actionLabel.Length > 0)
                     {
                         string actLabel = "{\"name\": \"";
-                        actLabel += actionLabel;
+                        actLabel += actionLabel.Replace("\\", "\\\\").Replace("\"", "\\\"");
                         actLabel += "\",\"link\":\"";
-                        actLabel += link;
+                        actLabel += link?.Replace("\\", "\\\\").Replace("\"", "\\\"");
                         actLabel += "\"}";
                         parameters["actions"] = actLabel;
                     }
