@@ -156,9 +156,7 @@ namespace FacebookRuntimeComponent
                     if (resp.Error != null)
                     {
                         
-                        string errMsg = "request completed with error";
-                        errMsg += resp.Error.Message;
-                        _RequestFinished(true, errMsg);
+                        _RequestFinished(true, "request completed with error" + resp.Error.Message);
                         return;
                     }
                     _RequestFinished(false, resp.GetResultData().ToString());
@@ -170,9 +168,7 @@ namespace FacebookRuntimeComponent
              
                         if (resp.Error != null)
                         {
-                            string errMsg = "request completed with error";
-                            errMsg += resp.Error.Message;
-                            _RequestFinished(true, errMsg);
+                            _RequestFinished(true, "request completed with error" + resp.Error.Message);
                             return;
                         }
                         _RequestFinished(false, "");
@@ -183,9 +179,7 @@ namespace FacebookRuntimeComponent
 
                         if (resp.Error != null)
                         {
-                            string errMsg = "request completed with error";
-                            errMsg += resp.Error.Message;
-                            _RequestFinished(true, errMsg);
+                            _RequestFinished(true, "request completed with error" + resp.Error.Message);
                             return;
                         }
                         _RequestFinished(false, "");
@@ -274,10 +268,9 @@ namespace FacebookRuntimeComponent
                     {
                         try
                         {
-                            object accToken = container.Values["fbAccToken"];
                             // An empty stored value makes Substring(1) throw, so that case is
                             // handled like a missing token.
-                            _accessToken = accToken.ToString().Substring(1);
+                            _accessToken = container.Values["fbAccToken"].ToString().Substring(1);
                         }
                         catch (Exception)
                         {
@@ -297,10 +290,9 @@ namespace FacebookRuntimeComponent
                     {
                         try
                         {
-                            object dataForExp = container.Values["fbTokenExpiration"];
                             // The ticks are read back as DateTime.Kind Unspecified and compared
                             // with DateTime.Now, so both sides are local time.
-                            _tokenExpiration = new DateTime(long.Parse(dataForExp.ToString()));
+                            _tokenExpiration = new DateTime(long.Parse(container.Values["fbTokenExpiration"].ToString()));
                         }
                         catch (Exception)
                         {
@@ -378,8 +370,7 @@ namespace FacebookRuntimeComponent
             if (!string.IsNullOrEmpty(_extendedPermissions))
                 parameters["scope"] = _extendedPermissions;
 
-            Uri uri = _fb.GetLoginUrl(parameters);
-            return uri.ToString();
+            return _fb.GetLoginUrl(parameters).ToString();
         }
 
         public static string GetSendGameRequestUri([In] string uids, [In] string message)
@@ -439,9 +430,7 @@ namespace FacebookRuntimeComponent
                         // A refused login clears any earlier token and cookies as well.
                         // dialogRequestType stays Login, so a new login page still matches.
                         Logout();
-                        string errMsg = "Login failed: Permissions denied";
-
-                        _RequestFinished(true, errMsg);
+                        _RequestFinished(true, "Login failed: Permissions denied");
                         return true;
                     }
 
@@ -460,8 +449,7 @@ namespace FacebookRuntimeComponent
                         // A bare "#_=_" fragment with no post_id means the user closed the dialog.
                         if (resultUriPost.Equals("https://www.facebook.com/dialog/feed/success#_=_"))
                         {
-                            string errMsg = "User Canceled";
-                            _RequestFinished(true, errMsg);
+                            _RequestFinished(true, "User Canceled");
                         }
                         else if (resultUriPost.StartsWith("https://www.facebook.com/dialog/feed/success?post_id="))
                         {
@@ -481,23 +469,20 @@ namespace FacebookRuntimeComponent
                             }
                          if(resultUrirequest.Equals("https://www.facebook.com/dialog/apprequests/success#_=_"))
                          {
-                             string errMsg = "User Canceled";
-                             _RequestFinished(true , errMsg);
+                             _RequestFinished(true, "User Canceled");
                          }
                          else if(resultUrirequest.Contains("error_msg"))
                          {
                              // Keeps the text from the last '&' onward, including that '&'; for
                              // example "…?a=1&error_msg=x" gives "&error_msg=x".
-                             String ErrorOutMsg = resultUrirequest.Substring(resultUrirequest.LastIndexOf("&"));
-                             _RequestFinished(true , ErrorOutMsg);
+                             _RequestFinished(true, resultUrirequest.Substring(resultUrirequest.LastIndexOf("&")));
                          }
                          else
                          {
                             //Get the request id.
-                             String requestResult = resultUrirequest.Substring(resultUrirequest.IndexOf("&"));                           
                              // Keeps everything from the first '&' onward; if there is no '&',
                              // IndexOf returns -1 and Substring throws.
-                             _RequestFinished(false, requestResult);
+                             _RequestFinished(false, resultUrirequest.Substring(resultUrirequest.IndexOf("&")));
                              dialogRequestType = DialogType.None;
                          }                       
                          break;
@@ -521,8 +506,7 @@ namespace FacebookRuntimeComponent
                     }
                     else
                     {
-                        string errMsg = "Extend permissions failed: Permissions denied";
-                        _RequestFinished(true, errMsg);
+                        _RequestFinished(true, "Extend permissions failed: Permissions denied");
                         return true;
                     }
 
@@ -560,9 +544,7 @@ namespace FacebookRuntimeComponent
         {
             try
             {
-                Uri uri = new Uri(urlString);
-
-                var request = WebRequest.Create(uri);
+                var request = WebRequest.Create(new Uri(urlString));
                 var wait = new AutoResetEvent(false);
                 var result = request.BeginGetResponse(r => wait.Set(), null);
                 // WaitOne has no timeout, so a request that never completes blocks forever.
@@ -575,7 +557,7 @@ namespace FacebookRuntimeComponent
                 do
                 {
                     byte[] inBuf = new byte[1024];
-                    read = response.Read(inBuf, 0, 1024);
+                    read = response.Read(inBuf, 0, inBuf.Length);
                     memoryStream.Write(inBuf, 0, read);
                 }
                 while (response.CanRead == true && read > 0);
@@ -681,12 +663,12 @@ namespace FacebookRuntimeComponent
                     // backslashes and quotes in the label and link escaped.
                     if (actionLabel.Length > 0)
                     {
-                        string actLabel = "{\"name\": \"";
-                        actLabel += actionLabel.Replace("\\", "\\\\").Replace("\"", "\\\"");
-                        actLabel += "\",\"link\":\"";
-                        actLabel += link?.Replace("\\", "\\\\").Replace("\"", "\\\"");
-                        actLabel += "\"}";
-                        parameters["actions"] = actLabel;
+                        string actionJson = "{\"name\": \"";
+                        actionJson += actionLabel.Replace("\\", "\\\\").Replace("\"", "\\\"");
+                        actionJson += "\",\"link\":\"";
+                        actionJson += link?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+                        actionJson += "\"}";
+                        parameters["actions"] = actionJson;
                     }
 
                     if (withDialog)
@@ -857,8 +839,7 @@ namespace FacebookRuntimeComponent
                 parameters[objectType] = objectUrl;
 
 
-                string uri = "me/" + appNamespace + ":" + action;
-                _fb.PostAsync(uri, parameters);
+                _fb.PostAsync("me/" + appNamespace + ":" + action, parameters);
             });
         }
         public static void RequestGetUserAchievements([In] string userId)
@@ -869,8 +850,7 @@ namespace FacebookRuntimeComponent
                     parameters["access_token"] = _accessToken;
                     
 
-                    string uri = userId + "/achievements";
-                    _fb.GetAsync(uri, parameters);
+                    _fb.GetAsync(userId + "/achievements", parameters);
                 });
         }
 
@@ -882,8 +862,7 @@ namespace FacebookRuntimeComponent
                     parameters["access_token"] = _accessToken;
                     parameters["achievement"] = achievement;
 
-                    string uri = "me/achievements";
-                    _fb.PostAsync(uri, parameters);
+                    _fb.PostAsync("me/achievements", parameters);
                 });
         }
 
@@ -895,10 +874,9 @@ namespace FacebookRuntimeComponent
                         parameters["achievement"] = achievement;
 
 
-                        string uri = "me/achievements";
                         // The token is given as an argument here, while the other calls put it in
                         // the parameters.
-                        _fb.DeleteAsync(uri, parameters, _accessToken);
+                        _fb.DeleteAsync("me/achievements", parameters, _accessToken);
                     });
         }
 
